@@ -1,0 +1,58 @@
+using OpenTK;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace _3dPlay
+{
+    /// <summary>
+    /// The level, the player's camera and everything that moves in it.
+    /// </summary>
+    class Game
+    {
+        GWindow gWindow;
+
+        public TileMap TileMap { get; private set; }
+        public WalkCamera Camera { get; private set; }
+        public List<Entity> entities;
+        public Audio audio;
+
+        public Game(GWindow gWindow)
+        {
+            this.gWindow = gWindow;
+            audio = new Audio();
+            TileMap = new TileMap();
+            Camera = new WalkCamera(gWindow, this);
+
+            // The camera is an entity too: its Render draws the screen that shows its nested view.
+            entities = new List<Entity>();
+            entities.Add(Camera);
+            entities.Add(new Skull(this, new Vector3(8, 1, 8)));
+            entities.Add(new Skull(this, new Vector3(12, 1.5f, 12)));
+            entities.Add(new Ghost(this, new Vector3(4, 1.5f, 12)));
+            entities.Add(new Ghost(this, new Vector3(10, 2, 5)));
+        }
+
+        /// <summary>
+        /// Updates run over a copy, since a camera may add rockets while the list is walked.
+        /// </summary>
+        public void Update()
+        {
+            foreach (var entity in entities.ToList())
+                entity.Update();
+            entities.RemoveAll(entity => !entity.Alive);
+        }
+
+        public void Render()
+        {
+            Camera.Apply();
+            TileMap.Render();
+            foreach (var entity in entities.OrderByDescending(entity => entity.SqrDistanceFromCamera))
+                entity.Render();
+        }
+
+        public void RenderSub()
+        {
+            Camera.RenderSub();
+        }
+    }
+}
