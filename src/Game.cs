@@ -1,4 +1,5 @@
 using OpenTK;
+using OpenTK.Input;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -33,10 +34,16 @@ namespace _3dPlay
         }
 
         /// <summary>
-        /// Updates run over a copy, since a camera may add rockets while the list is walked.
+        /// The arrow keys steer the player. Updates run over a copy, since a camera may add
+        /// rockets while the list is walked.
         /// </summary>
         public void Update()
         {
+            Camera.keys[0] = gWindow.Keyboard[Key.Up];
+            Camera.keys[1] = gWindow.Keyboard[Key.Right];
+            Camera.keys[2] = gWindow.Keyboard[Key.Down];
+            Camera.keys[3] = gWindow.Keyboard[Key.Left];
+
             foreach (var entity in entities.ToList())
                 entity.Update();
             entities.RemoveAll(entity => !entity.Alive);

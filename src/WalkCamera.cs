@@ -20,6 +20,7 @@ namespace _3dPlay
         static float moveSpeed = 0.1f;
         static float jump = 0.2f;
         static float gravity = 0.014f;
+        static float rocketSpeed = 0.25f;
 
         KeyboardDevice keyboard;
 
@@ -88,12 +89,13 @@ namespace _3dPlay
 
         private void OnKeyDown(object sender, KeyboardKeyEventArgs e)
         {
-       
+            if (e.Key == Key.Space && onGround && !dead)
+                speed.Y = jump;
         }
 
         private void OnMouseDown(object sender, MouseButtonEventArgs e)
         {
-            
+            game.entities.Add(new Rocket(game, Position, ViewRay.dir * rocketSpeed));
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using Xunit;
 
 namespace _3dPlay
 {
+    [Collection("window")]
     public class GeometryTests
     {
         static readonly List<AABB> wall = new List<AABB> { new AABB(new Vector3(2, 0, 0), new Vector3(3, 1, 1)) };

@@ -4,11 +4,22 @@ using System.IO;
 using System.Reflection;
 using Xunit;
 
-// The windows share level.lvl, the X server and TextureStore: one test at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace _3dPlay
 {
+    /// <summary>
+    /// The windows share level.lvl, the X server and TextureStore, so their tests run one at a
+    /// time. OpenTK's X11 input thread keeps Mono from exiting until its toolkit is disposed.
+    /// </summary>
+    [CollectionDefinition("window")]
+    public class Window : ICollectionFixture<Window>, IDisposable
+    {
+        public void Dispose()
+        {
+            OpenTK.Toolkit.Init().Dispose();
+        }
+    }
+
     /// <summary>
     /// Runs the real GWindow, calling step before each game update until it returns false.
     /// </summary>

@@ -5,6 +5,7 @@ using Xunit;
 
 namespace _3dPlay
 {
+    [Collection("window")]
     public class StartTests
     {
         [Fact]
