@@ -17,6 +17,12 @@ namespace _3dPlay
         public List<Entity> entities;
         public Audio audio;
 
+        /// <summary>
+        /// Arrow pads on the floor in front of the screen, in the order of the keys they hold on
+        /// the nested camera: forward, turn right, back, turn left.
+        /// </summary>
+        static Vector3[] arrows = { new Vector3(3.5f, 0, 4), new Vector3(5.5f, 0, 6), new Vector3(3.5f, 0, 8), new Vector3(1.5f, 0, 6) };
+
         public Game(GWindow gWindow)
         {
             this.gWindow = gWindow;
@@ -34,8 +40,8 @@ namespace _3dPlay
         }
 
         /// <summary>
-        /// The arrow keys steer the player. Updates run over a copy, since a camera may add
-        /// rockets while the list is walked.
+        /// The arrow keys steer the player, and the pads under it steer its nested camera.
+        /// Updates run over a copy, since a camera may add rockets while the list is walked.
         /// </summary>
         public void Update()
         {
@@ -43,6 +49,8 @@ namespace _3dPlay
             Camera.keys[1] = gWindow.Keyboard[Key.Right];
             Camera.keys[2] = gWindow.Keyboard[Key.Down];
             Camera.keys[3] = gWindow.Keyboard[Key.Left];
+            for (int i = 0; i < arrows.Length; i++)
+                Camera.CheckArrow(arrows[i], i);
 
             foreach (var entity in entities.ToList())
                 entity.Update();
