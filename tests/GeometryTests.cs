@@ -11,26 +11,19 @@ namespace _3dPlay
         static readonly List<AABB> wall = new List<AABB> { new AABB(new Vector3(2, 0, 0), new Vector3(3, 1, 1)) };
 
         [Fact]
-        public void SweepStopsShortOfABoxInTheWayAndHalvesTheSpeed()
+        public void SweepStopsShortOfABoxInTheWayAndPassesOneThatIsMissed()
         {
             var box = new AABB(Vector3.Zero, Vector3.One);
             var vel = new Vector3(2, 0, 0);
-
             Assert.True(Helper.SweepMoveAABB(ref box, ref vel, wall));
-
-            // Contact comes halfway through the step, and the box covers 40% of that.
+            // Contact comes halfway through the step, the box covers 40% of that, and the speed
+            // is halved.
             Assert.Equal(0.4f, box.Begin.X, 4);
             Assert.Equal(1, vel.X);
-        }
 
-        [Fact]
-        public void SweepPassesABoxThatIsMissed()
-        {
-            var box = new AABB(new Vector3(0, 1.5f, 0), new Vector3(1, 2.5f, 1));
-            var vel = new Vector3(2, 0, 0);
-
+            box = new AABB(new Vector3(0, 1.5f, 0), new Vector3(1, 2.5f, 1));
+            vel = new Vector3(2, 0, 0);
             Assert.False(Helper.SweepMoveAABB(ref box, ref vel, wall));
-
             Assert.Equal(2, box.Begin.X);
             Assert.Equal(2, vel.X);
         }
