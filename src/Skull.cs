@@ -19,7 +19,7 @@ namespace _3dPlay
             AABB boxOld = box;
             Helper.SweepMoveAABB(ref box, ref speed, game.TileMap.AABBList);
             Position += box.Begin - boxOld.Begin;
-            // The push eases off, so a blast moves it only a short way.
+            // The push eases off, so it comes to an end.
             speed *= 0.9f;
         }
     }
