@@ -113,13 +113,13 @@ namespace _3dPlay
                 throw new ArgumentException(fileName);
 
 
+            // The path is relative to the working directory. A missing file throws here, before a
+            // texture name is generated.
+            Bitmap bmp = new Bitmap("gfx/" + fileName); 
+
             int texture = GL.GenTexture(); 
 
             GL.BindTexture(TextureTarget.Texture2D, texture);
-
-            // The path is relative to the working directory. A missing file throws here, after the
-            // texture name was generated.
-            Bitmap bmp = new Bitmap("gfx/" + fileName); 
             // 32bpp ARGB is stored as B, G, R, A bytes in memory, which is why TexImage2D is given
             // Bgra.
             BitmapData bmp_data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height),
@@ -140,6 +140,7 @@ namespace _3dPlay
 
             // Unlocking must wait until TexImage2D has copied the pixels out of Scan0.
             bmp.UnlockBits(bmp_data);
+            bmp.Dispose();
 
             // No mipmaps are built, so the min filter must be a non-mipmap mode for the texture to
             // be complete. Nearest keeps pixel art sharp.
