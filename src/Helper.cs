@@ -26,26 +26,26 @@ namespace _3dPlay
                 if (obj.Begin.Z > target.End.Z || target.Begin.Z > obj.End.Z)
                     return null;
 
-            var p0 = 0f;
+            var gap = 0f;
 
             // Moving forward, the gap runs from obj's leading End face to target's Begin face.
             // Moving backward, it runs from obj's Begin face to target's End.
             if (speed > 0)
             {
-                p0 = target.Begin.GetAxis(axis) - obj.End.GetAxis(axis);
+                gap = target.Begin.GetAxis(axis) - obj.End.GetAxis(axis);
             }
             else
             {
-                p0 = target.End.GetAxis(axis) - obj.Begin.GetAxis(axis);
+                gap = target.End.GetAxis(axis) - obj.Begin.GetAxis(axis);
             }
             // Example: a gap of 2 at speed 4 gives 0.5, so the hit comes halfway through the step.
             // A negative result means the box is behind or already inside the target.
-            var len = p0 / speed;
+            var time = gap / speed;
 
-            if (len < 0 || len > 1)
+            if (time < 0 || time > 1)
                 return null;
 
-            return len;
+            return time;
         }
         // returns wether it hitted something or not
         public static bool SweepMoveAABB(ref AABB obj, ref Vector3 vel, List<AABB> targets, int axis, bool fullstep = false)
@@ -53,7 +53,7 @@ namespace _3dPlay
             // Moves obj along a single axis by as much of vel as the nearest target allows.
             // Targets that are missed are ignored.
             bool collided = false;
-            var gTime = 1f;
+            var minTime = 1f;
 
             foreach (var target in targets)
             {
@@ -72,24 +72,24 @@ namespace _3dPlay
                 }
                 var time = SingleAxisSweepAABB(axis, obj, speed, target);
                 // The earliest hit among all targets limits the move.
-                if (time.HasValue && time.Value < gTime)
-                    gTime = time.Value;
+                if (time.HasValue && time.Value < minTime)
+                    minTime = time.Value;
             }
 
-            if (gTime < 1)
+            if (minTime < 1)
             {
                 collided = true;
                 // When a hit occurs, the box covers only 40% of the distance to contact, so it
                 // stops short of the surface. Example: a contact time of 0.5 moves it 0.2 of vel.
                 if (!fullstep) // make blocks not clip into the world too often!
-                    gTime *= 0.4f;
+                    minTime *= 0.4f;
             }
 
-            obj.Begin = obj.Begin.SetAxis(axis, obj.Begin.GetAxis(axis) + vel.GetAxis(axis) * gTime);
-            obj.End = obj.End.SetAxis(axis, obj.End.GetAxis(axis) + vel.GetAxis(axis) * gTime);
+            obj.Begin = obj.Begin.SetAxis(axis, obj.Begin.GetAxis(axis) + vel.GetAxis(axis) * minTime);
+            obj.End = obj.End.SetAxis(axis, obj.End.GetAxis(axis) + vel.GetAxis(axis) * minTime);
 
             // After a hit, the velocity on this axis is halved rather than zeroed.
-            if (gTime < 1)
+            if (minTime < 1)
                 vel = vel.SetAxis(axis, vel.GetAxis(axis) * 0.5f);
             return collided;
         }
