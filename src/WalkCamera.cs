@@ -403,11 +403,11 @@ namespace _3dPlay
         /// Writes the nested camera's keys, not this camera's. Does nothing before a nested camera
         /// exists.
         /// </summary>
-        internal void SetKey(int dir, bool p)
+        internal void SetKey(int dir, bool pressed)
         {
             if (walkInner != null)
             {
-                walkInner.keys[dir] = p;
+                walkInner.keys[dir] = pressed;
             }
         }
 
