@@ -12,7 +12,7 @@ namespace _3dPlay
     /// </summary>
     public class TextureStore
     {
-        Dictionary<String, Texture> IDs;
+        Dictionary<String, Texture> textures;
         static TextureStore instance;
         public static TextureStore Instance
         {
@@ -28,7 +28,7 @@ namespace _3dPlay
 
         private TextureStore()
         {
-            IDs = new Dictionary<string, Texture>();
+            textures = new Dictionary<string, Texture>();
         }
 
         /// <summary>
@@ -39,9 +39,9 @@ namespace _3dPlay
         {
             get
             {
-                if (!IDs.ContainsKey(fileName))
-                    IDs[fileName] = new Texture(fileName);
-                return IDs[fileName];
+                if (!textures.ContainsKey(fileName))
+                    textures[fileName] = new Texture(fileName);
+                return textures[fileName];
             }
         }
 
